@@ -74,6 +74,9 @@ namespace KBWindowsApp
 
 				FileStream fileStream = File.OpenWrite(FileNameAndPath);
 				StreamWriter writer = new StreamWriter(fileStream);
+				// The reader finds the end of each value by "\r", so the lines end in "\r\n" on
+				// every platform.
+				writer.NewLine = "\r\n";
 
 				writer.WriteLine(filename);
 				writer.WriteLine(saveLocal);

@@ -56,7 +56,7 @@ namespace KBWindowsApp
 			DataStoreArray = ConfigObj.GetVariables();
 			// Convert.ToBoolean accepts only "true" or "false" in any case and throws otherwise.
 			// This constructor has no catch, so the exception reaches the caller.
-			parameterBool = System.Convert.ToBoolean( DataStoreArray[1].ToString() );
+			parameterBool = System.Convert.ToBoolean( DataStoreArray[0].ToString() );
 			parameterString = DataStoreArray[1].ToString();
 			
             //if value is true, then Local file was the last choice, disable DB menu and save button

@@ -151,7 +151,8 @@ namespace KBWindowsApp
 		
 		public SearchForm(string LocalFileName, bool LocalToDBOption, int FormTop, int FormHeight, int FormLeft, int FormWidth)
 		{
-			string configFileName = LocalFileName;
+			// the local file is ExchangeXMLName, and the server the configured one
+			configFileName = new Config().GetVariables()[1].ToString();
 			LocalSave = LocalToDBOption;
 			ExchangeXMLName = LocalFileName;
 			sortString = "";
@@ -185,7 +186,7 @@ namespace KBWindowsApp
 			else
 			{
 				ds = new DataSet("xmlds");
-				iface = new kb.xmlInterface();
+				iface = NewXmlInterface();
 				CategoriesAndSubCategories = iface.GetXmlSectionsSubSections(LocalFileName);
 			}
 			items = GetCategories();
@@ -199,7 +200,9 @@ namespace KBWindowsApp
 		}
 		~SearchForm()
 		{
-			iface.EmptyDataSet();
+			// iface is set only for a local file
+			if (iface != null)
+				iface.EmptyDataSet();
 			iface = null;
 		}
 
@@ -666,34 +669,31 @@ namespace KBWindowsApp
 			TCViewDetails.Alignment = System.Windows.Forms.HorizontalAlignment.Left;
 			TCViewDetails.Alignment = System.Windows.Forms.HorizontalAlignment.Left;
 			TSSearch.GridColumnStyles.Add(TCViewDetails);
-			dataGrid.TableStyles.Add(TSSearch);
 
 			TCIssue.MappingName = "Issue";
 			TCIssue.HeaderText = "Article";
 			TSSearch.GridColumnStyles.Add(TCIssue);
-			dataGrid.TableStyles.Add(TSSearch);
 
 			TCResponse.MappingName = "Response";
 			TCResponse.HeaderText = "Response";
 			TSSearch.GridColumnStyles.Add(TCResponse);
-			dataGrid.TableStyles.Add(TSSearch);
 
 			TCSection.MappingName = "section";
 			TCSection.HeaderText = "";
 			TCSection.Width =0;
 			TSSearch.GridColumnStyles.Add(TCSection);
-			dataGrid.TableStyles.Add(TSSearch);
 
 			TCDate.MappingName = "date";
 			TCDate.HeaderText = "Date";
 			TCDate.Width = dataGrid.Width/10;
 			TSSearch.GridColumnStyles.Add(TCDate);
-			dataGrid.TableStyles.Add(TSSearch);
 
 			TCId.MappingName = "id";
 			TCId.HeaderText = "";
 			TCId.Width = 0;
 			TSSearch.GridColumnStyles.Add(TCId);
+			// The style is added once, after its columns: Mono refuses a second table style with
+			// the same mapping name, even the same one, and shows no column added after it.
 			dataGrid.TableStyles.Add(TSSearch);
 		}
 		private void formatGrid()
@@ -783,7 +783,7 @@ namespace KBWindowsApp
 					{
 						rowCount = table.Rows.Count;
 					
-						DataSet ds = new DataSet();
+						ds = new DataSet();
 						ds.Tables.Add(table);
 						string tabName = ds.Tables[0].TableName.ToString();
 						formatGrid();
@@ -795,7 +795,7 @@ namespace KBWindowsApp
 				{
 					resetXmlInterfaceObject();
 					if(SubCategoryComboBox.Visible) subCategory = SubCategoryComboBox.SelectedValue.ToString();
-					ds = iface.GetSearchDS(SearchTextBox.Text, 45,BeginDateTextBox.Text,EndDateTextBox.Text, CategoryComboBox.SelectedItem.ToString(), subCategory, configFileName);
+					ds = iface.GetSearchDS(SearchTextBox.Text, 45,BeginDateTextBox.Text,EndDateTextBox.Text, CategoryComboBox.SelectedItem.ToString(), subCategory, ExchangeXMLName != "" ? ExchangeXMLName : configFileName);
 					table = ds.Tables["xmlDT"];
 					
 					formatGrid();
@@ -1069,6 +1069,14 @@ namespace KBWindowsApp
 				MockSearchButton_Click();
 			}
 		}
+		// In exchange mode the configured value is the server, so the xmlInterface is made for the
+		// folder of the named local file, which it creates and seeds when it is missing.
+		private kb.xmlInterface NewXmlInterface()
+		{
+			if (ExchangeXMLName == "")
+				return new kb.xmlInterface();
+			return new kb.xmlInterface(ExchangeXMLName.Substring(0, ExchangeXMLName.LastIndexOf("\\")));
+		}
 		private void resetXmlInterfaceObject()
 		{
 			ds.Clear();
@@ -1077,7 +1085,7 @@ namespace KBWindowsApp
 			{
 				iface.EmptyDataSet();
 				iface = null;
-				iface = new kb.xmlInterface();
+				iface = NewXmlInterface();
 			}
 			try
 			{
@@ -1166,7 +1174,7 @@ namespace KBWindowsApp
 				rowIdent = dataGrid[i,5].ToString();
 				if(LocalSave)
 				{
-					kb.xmlInterface localKb = new kb.xmlInterface();
+					kb.xmlInterface localKb = NewXmlInterface();
 					items = localKb.GetItemData(ExchangeXMLName, rowIdent);
 				}
 				else
@@ -1202,7 +1210,7 @@ namespace KBWindowsApp
 				else
 				{
 					System.Data.DataSet ds = new DataSet("xmlds");
-					kb.xmlInterface localKb = new kb.xmlInterface();
+					kb.xmlInterface localKb = NewXmlInterface();
 					localKb.WriteXmlDomHome(ExchangeXMLName, catString, resString, keyWords, subCatString, Id);
 				}
 	

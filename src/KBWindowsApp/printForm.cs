@@ -273,6 +273,19 @@ namespace KBWindowsApp
 		private System.Data.DataSet GetDetailDataSet()
 		{
 			System.Data.DataSet dSet = new System.Data.DataSet();
+			System.Collections.ArrayList CfgVars = new Config().GetVariables();
+
+			// in database mode the full articles are read by itemid, in the order of the results
+			if (!Convert.ToBoolean(CfgVars[0].ToString()))
+			{
+				DB myConnection = new DB(CfgVars[1].ToString());
+				System.Data.DataTable dtLocal = dSet.Tables.Add("xmlDT");
+				foreach (System.Data.DataRow row in ds.Tables[0].Rows)
+					dtLocal.Merge(myConnection.RunQuery("select title 'Issue', response 'Response' from kb..kb_items where itemid = @itemid",
+						new System.Data.SqlClient.SqlParameter("@itemid", Convert.ToInt32(row["id"]))));
+				myConnection.CloseConnection();
+				return dSet;
+			}
 			xmlInterface interf = new xmlInterface();
 			dSet = interf.ConvertDataSets( ds);
 			return dSet;

@@ -141,10 +141,8 @@ namespace kb
 			//Run the query
 
 			SqlCommand m_dbComm = new SqlCommand(ScalarQuery,m_dbConn);
-			// The query must return a boxed int; any other type throws InvalidCastException, and
-			// no rows gives null, which also throws.
-			int i = (int)m_dbComm.ExecuteScalar();
-			ScalarValue = Convert.ToString(i);
+			// The value is returned as text, whatever its type; no rows gives an empty string.
+			ScalarValue = Convert.ToString(m_dbComm.ExecuteScalar());
 
 
 			return ScalarValue;
@@ -460,6 +458,29 @@ namespace kb
 			try 
 			{
                 SqlDataAdapter da = new SqlDataAdapter(strQry, m_dbConn);
+
+				da.Fill(dt);
+				
+				return dt;
+			} 
+			catch 
+			{
+				dt.Clear();
+				return dt;
+			}
+		}
+		/// <summary>
+		/// RunQuery for a query that names its values (@name); they are passed as parameters.
+		/// </summary>
+		public DataTable RunQuery(string strQry, params SqlParameter[] parameters)
+		{
+			DataTable dt = new DataTable();
+
+			try 
+			{
+				SqlCommand m_dbComm = new SqlCommand(strQry, m_dbConn);
+				m_dbComm.Parameters.AddRange(parameters);
+				SqlDataAdapter da = new SqlDataAdapter(m_dbComm);
 
 				da.Fill(dt);
 				

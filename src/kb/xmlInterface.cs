@@ -1921,7 +1921,7 @@ namespace kb
                     EscapeSql(issue) + "', '" + EscapeSql(response) + "', '" + EscapeSql(keywords) + "', '" + EscapeSql(reference) + "', '" +
                     EscapeSql(section) + "', '" + EscapeSql(mod) + "')";
 
-                Database db = new Database(configFileName );
+                DB db = new DB(configFileName );
                 db.RunScript(strSQL);
             }
         }
