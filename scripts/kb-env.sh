@@ -8,7 +8,7 @@ SUDO=""
 install_packages()
 {
 	local missing="" package
-	for package in mono-complete xvfb gss-ntlmssp cups printer-driver-cups-pdf poppler-utils gcc; do
+	for package in mono-complete xvfb fonts-liberation gss-ntlmssp cups printer-driver-cups-pdf poppler-utils gcc; do
 		dpkg -s "$package" >/dev/null 2>&1 || missing="$missing $package"
 	done
 	if [ -n "$missing" ]; then
@@ -34,6 +34,7 @@ start_stand_ins()
 {
 	export NTLM_USER_FILE="$ROOT/stubs/ntlm-users"
 	export MONO_IOMAP=all
+	export FONTCONFIG_FILE="$ROOT/scripts/fonts.conf"
 	export LANG=C.UTF-8
 	grep -q "sqlhost.example" /etc/hosts || echo "127.0.0.1 sqlhost.example" | $SUDO tee -a /etc/hosts >/dev/null
 

@@ -1375,7 +1375,6 @@ namespace kb
 					"<date>" + DateTime.Now.ToString() + "</date>" +
 					"<reference>" + strRef + "</reference></item>";
 
-				strValues = EncodeSpecialCharacters(strValues);
 				elem.InnerXml = strValues;
 				root.AppendChild(elem);
 			}
