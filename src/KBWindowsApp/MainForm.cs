@@ -346,7 +346,9 @@ namespace KBWindowsApp
 		private void ExchangeData(bool LocalToDBOption)
 		{
 			ReadConfig();
-			if (folderBrowserDialog1.ShowDialog() != DialogResult.OK)
+			if (folderBrowserDialog1.SelectedPath == "")
+				folderBrowserDialog1.SelectedPath = System.IO.Directory.GetCurrentDirectory();
+			if (folderBrowserDialog1.ShowDialog() != DialogResult.OK || folderBrowserDialog1.SelectedPath == "")
 				return;
 
 			SearchForm myExchangeForm = new SearchForm(folderBrowserDialog1.SelectedPath + "\\infoBox.xml", LocalToDBOption, this.Top, this.Height, this.Left, this.Width);
