@@ -1815,6 +1815,7 @@ namespace kb
                         }
                     }
                 }
+                reader.Close();
             }
             catch
             {

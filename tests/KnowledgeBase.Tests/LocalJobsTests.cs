@@ -253,6 +253,22 @@ namespace KnowledgeBase.Tests
 			Assert.False(Directory.Exists(Path.Combine(Folder, "missing")));
 		}
 
+		[Fact]
+		public void DeleteCategoryAfterPrintingDetailsKeepsTheOtherArticles()
+		{
+			AddArticle("Paper jam", "printers", "");
+			PrintToFile(Search("storage options"), Folder + "\\details.txt", true);
+			DeleteCategoryForm delete = Track(new DeleteCategoryForm(0, 461, 0, 624, true, KbFile));
+			delete.Show();
+
+			Field<ListBox>(delete, "CategoryListBox").SelectedItem = "printers";
+			Click(delete, "DeleteButton_Click");
+
+			xmlInterface xmlin = new xmlInterface();
+			Assert.Equal(new string[] { "help" }, xmlin.GetSections(KbFile).ToArray());
+			Assert.Equal(6, xmlin.GetItemAmount(KbFile));
+		}
+
 		private void PrintToFile(SearchForm search, string fileName, bool details)
 		{
 			PrintForm print = Track(new PrintForm(Field<DataSet>(search, "ds")));
