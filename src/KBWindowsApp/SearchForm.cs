@@ -701,6 +701,7 @@ namespace KBWindowsApp
 			TSSearch.AlternatingBackColor = Color.White;
 			TSSearch.BackColor = Color.White;
 			TSSearch.ForeColor = Color.MidnightBlue;
+			dataGrid.ForeColor = TSSearch.ForeColor;
 			TSSearch.RowHeaderWidth = 1;
 			TSSearch.RowHeadersVisible = false;
 			TSSearch.HeaderBackColor = Color.MidnightBlue;
