@@ -8,7 +8,7 @@ SUDO=""
 install_packages()
 {
 	local missing="" package
-	for package in mono-complete xvfb fonts-liberation gss-ntlmssp cups printer-driver-cups-pdf poppler-utils gcc; do
+	for package in mono-complete xvfb openbox fonts-liberation gss-ntlmssp cups printer-driver-cups-pdf poppler-utils gcc; do
 		dpkg -s "$package" >/dev/null 2>&1 || missing="$missing $package"
 	done
 	if [ -n "$missing" ]; then
