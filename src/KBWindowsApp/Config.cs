@@ -124,8 +124,10 @@ namespace KBWindowsApp
 				{
 					sr.Close();
 
-					if (!Directory.Exists(programFilesDirectory + "\\infoBox"))
-						Directory.CreateDirectory(programFilesDirectory + "\\infoBox");
+					// the folder of the path stored below, on the system drive
+					string driveFolder = Environment.SystemDirectory.ToString().Substring(0, 2) + "\\" + programFilesDirectory;
+					if (!Directory.Exists(driveFolder + "\\infoBox"))
+						Directory.CreateDirectory(driveFolder + "\\infoBox");
 
 					// The drive is the first two characters of the system folder, for example
 					// "C:".

@@ -22,7 +22,6 @@ namespace KBWindowsApp
 		{
 			InitializeComponent();
 			
-			kb.xmlInterface xmlin = new kb.xmlInterface();
 			Config myConfig = new Config();
 
 			ArrayList strConfigVars = new ArrayList();
@@ -34,13 +33,12 @@ namespace KBWindowsApp
 			configFileName = strConfigVars[1].ToString();
 
 			ArrayList soConfigVars = new ArrayList();
-			soConfigVars = xmlin.GetXmlSections(configFileName);
 
 			if(!LocalSave)
 			{
 				// Read categories from DB
 				DataTable categories = new DataTable();
-				string query = "";
+				string query = "select distinct category from kb..kb_items";
 				kb.DB mydb = new kb.DB(configFileName);
 				categories = mydb.RunQuery(query);
 				
@@ -52,8 +50,14 @@ namespace KBWindowsApp
 					}
 				}
 			}
-			CategoryListBox.DataSource = soConfigVars;
+			else
+			{
+				kb.xmlInterface xmlin = new kb.xmlInterface();
+				soConfigVars = xmlin.GetXmlSections(configFileName);
+			}
+			// sorted before it is bound: the list box is not told of a later change
 			soConfigVars.Sort();
+			CategoryListBox.DataSource = soConfigVars;
 
 		}
 		/// <summary>
@@ -263,8 +267,8 @@ namespace KBWindowsApp
 				
 				soConfigVars = xmlin.GetXmlSections(configFileName);
 			}
-			CategoryListBox.DataSource = soConfigVars;
 			soConfigVars.Sort();
+			CategoryListBox.DataSource = soConfigVars;
 		}
 		#endregion
 

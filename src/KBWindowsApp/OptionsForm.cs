@@ -385,7 +385,7 @@ namespace KBWindowsApp
 			{
 				EnableDBMenu = false;
 				MsgLabel.Visible = false;
-				// An empty box passes validateFile, so "\infoBox.xml" is then stored.
+				// An empty box fails validateFile, like a missing folder.
 				flag = validateFile(locationTextBox.Text);
 				if( flag == false )
 				{
@@ -412,7 +412,6 @@ namespace KBWindowsApp
 				// typed in the server box without applying it does not count.
 				if( SQLServerName!="" )
 				{
-					ConfigObj.SetVariables( false, SQLServerName );
 					EnableDBMenu = true;
 				}
 				else
@@ -427,7 +426,8 @@ namespace KBWindowsApp
 			#region Create DB with Item and Users table IF this 'KB' DB does not already exist
 
             // executes script to check existence of database 'KB' and creates 'KB' and tables 'KB_items', 'KB_Users' if not already existing           
-            if( LocalRadioButton.Checked == false )
+            // The server is stored only once database KB and its tables are there.
+            if( LocalRadioButton.Checked == false && flag )
 			{
 				string fName = "";
 				string sqlScript = "";
@@ -490,11 +490,17 @@ namespace KBWindowsApp
 						" ) ON [PRIMARY]" +
 						" END";
 					dbObj.RunScript( sqlScript );
+					ConfigObj.SetVariables( false, SQLServerName );
 					
 					Close();
 				}
-				catch
-				{}
+				catch (Exception ex)
+				{
+					// the form stays open and tells why
+					flag = false;
+					MsgLabel.Visible = true;
+					MsgLabel.Text = ex.Message;
+				}
 			}
 			#endregion
 
@@ -559,14 +565,14 @@ namespace KBWindowsApp
 		#region Browse
 		private void browseButton_Click(object sender, System.EventArgs e)
 		{
-			// Cancelling leaves SelectedPath unchanged, and that value still overwrites the box.
-			folderBrowserDialog1.ShowDialog();
-			locationTextBox.Text = folderBrowserDialog1.SelectedPath.ToString();
+			// Cancelling leaves the box as it was.
+			if( folderBrowserDialog1.ShowDialog() == System.Windows.Forms.DialogResult.OK )
+				locationTextBox.Text = folderBrowserDialog1.SelectedPath.ToString();
 		}
 		#endregion
 		#region Validate File
 		/// <summary>
-		/// True for an empty path or an existing folder; false for a missing folder or any
+		/// True for an existing folder; false for an empty path, a missing folder or any
 		/// exception.
 		/// </summary>
 		private bool validateFile( string pathName)
@@ -574,7 +580,7 @@ namespace KBWindowsApp
 			bool flag = true;
 			try
 			{
-				if( !System.IO.Directory.Exists( pathName ) && (pathName!=""))
+				if( !System.IO.Directory.Exists( pathName ) )
 					flag = false;
 			}
 			catch

@@ -55,6 +55,7 @@ namespace KBWindowsApp
 				RegistryKey masterKey = Registry.CurrentUser;
 				RegistryKey keybns =  Registry.CurrentUser.OpenSubKey("SOFTWARE\\MITENIX\\KnowledgeBase");
 				OFlag = keybns.GetValue("SaveLocally").ToString();
+				keybns.Close();
 			}
 			catch
 			{}
@@ -71,13 +72,14 @@ namespace KBWindowsApp
 			// writable.
 			if( keybns==null )
 			{
-				masterKey.CreateSubKey("SOFTWARE\\MITENIX\\KnowledgeBase");
+				masterKey.CreateSubKey("SOFTWARE\\MITENIX\\KnowledgeBase").Close();
 				keybns =  masterKey.OpenSubKey("SOFTWARE\\MITENIX\\KnowledgeBase", true);
 			}
 					
 			try 
 			{
 				keybns.SetValue("SaveLocally", saveLocally);
+				keybns.Close();
 			}
 			catch
 			{}
@@ -106,11 +108,13 @@ namespace KBWindowsApp
 				RegistryKey masterKey = Registry.CurrentUser;
 				RegistryKey keybns =  Registry.CurrentUser.OpenSubKey("SOFTWARE\\MITENIX\\KnowledgeBase");
 				OFlag = keybns.GetValue( KeyName ).ToString();
+				keybns.Close();
 			}
 			catch
 			{
-				// Any read failure writes SaveLocally = "true", whatever KeyName was asked for.
-				SetMITENIXRegistry("SaveLocally", "true");
+				// A missing SaveLocally is written as "true"; other values are left as they are.
+				if( KeyName == "SaveLocally" )
+					SetMITENIXRegistry("SaveLocally", "true");
 			}
 			return OFlag;
 		}
@@ -123,7 +127,7 @@ namespace KBWindowsApp
 			
 			if( keybns==null )
 			{
-				masterKey.CreateSubKey("SOFTWARE\\MITENIX\\KnowledgeBase");
+				masterKey.CreateSubKey("SOFTWARE\\MITENIX\\KnowledgeBase").Close();
 				keybns =  masterKey.OpenSubKey("SOFTWARE\\MITENIX\\KnowledgeBase", true);
 			}
 					
@@ -132,6 +136,7 @@ namespace KBWindowsApp
 			try 
 			{
 				keybns.SetValue( KeyName, KeyValue);
+				keybns.Close();
 			}
 			catch
 			{}

@@ -78,8 +78,8 @@ namespace KBWindowsApp
 			Config cfg = new Config();
 			ArrayList CfgVars = new ArrayList();
 			CfgVars = cfg.GetVariables();
-			bool LocalSave = Convert.ToBoolean(CfgVars[0].ToString());
-			string configFileName = CfgVars[1].ToString();
+			LocalSave = Convert.ToBoolean(CfgVars[0].ToString());
+			configFileName = CfgVars[1].ToString();
 			
 			ds = new DataSet("xmlds");
 			iface = new kb.xmlInterface();
@@ -177,6 +177,7 @@ namespace KBWindowsApp
 			{
 				kb.DB myConnection = new kb.DB(configFileName);
 				DataTable table = myConnection.RunQuery("select distinct category from kb..kb_items");
+				CategoriesAndSubCategories = myConnection.RunQuery("select category, subcategory from kb..kb_items group by category, subcategory");
 				foreach (DataRow row in table.Rows)
 				{
 					foreach (DataColumn col in table.Columns)
@@ -754,7 +755,8 @@ namespace KBWindowsApp
 					string dateBegin = " and dateModified > '01/01/1990'";
 					string dateEnd = " and dateModified < '01/01/2100'";
 					if (BeginDateTextBox.Text != "") dateBegin = " and dateModified > '"+SqlEscape(BeginDateTextBox.Text)+"'";
-					if (EndDateTextBox.Text != "") dateEnd = " and dateModified < '"+SqlEscape(EndDateTextBox.Text)+"'";
+					// the end date is taken whole: the bound is midnight of the day after it
+					if (EndDateTextBox.Text != "") dateEnd = " and dateModified < '"+SqlEscape(Convert.ToDateTime(EndDateTextBox.Text).AddDays(1).ToShortDateString())+"'";
 					
 					string searchExpression; 
 					if (SearchTextBox.Text == "") searchExpression = "";
@@ -935,8 +937,8 @@ namespace KBWindowsApp
 				EndDateTextBox.Width = 192;
 				CategoryLabel.Width = 64;
 				CategoryComboBox.Width = 224;
-				SubCategoryLabel.Width = 208;
-				SubCategoryComboBox.Width = 72;
+				SubCategoryLabel.Width = 72;
+				SubCategoryComboBox.Width = 208;
 				dateCheckBox.Width = 104;
 				dateTimePicker1.Width = 192;
 				dateTimePicker2.Width = 192;
@@ -1057,8 +1059,11 @@ namespace KBWindowsApp
 				}
 			
 			}
-			catch
+			catch (Exception ex)
 			{
+				// the details could not be opened: the search tells why
+				MsgLabel.Text = ex.Message;
+				MsgLabel.Visible = true;
 			}
 		}
 		private void SearchForm_Activated(object sender, System.EventArgs e)

@@ -27,6 +27,7 @@ namespace KBWindowsApp
 		private System.Windows.Forms.CheckBox WriteToFileBox;
 		private System.Windows.Forms.TextBox FileNameTextBox;
 		private System.Windows.Forms.Label FileNamelabel;
+		private System.Windows.Forms.Label MsgLabel;
 		private System.Data.DataSet ds;		
 		
 		private System.ComponentModel.Container components = null;
@@ -86,6 +87,7 @@ namespace KBWindowsApp
 			this.WriteToFileBox = new System.Windows.Forms.CheckBox();
 			this.FileNameTextBox = new System.Windows.Forms.TextBox();
 			this.FileNamelabel = new System.Windows.Forms.Label();
+			this.MsgLabel = new System.Windows.Forms.Label();
 			this.SuspendLayout();
 			// 
 			// SummaryRadioButton
@@ -157,11 +159,22 @@ namespace KBWindowsApp
 			this.FileNamelabel.Text = "File Name";
 			this.FileNamelabel.Visible = false;
 			// 
+			// MsgLabel
+			// 
+			this.MsgLabel.BackColor = System.Drawing.Color.Transparent;
+			this.MsgLabel.ForeColor = System.Drawing.Color.Red;
+			this.MsgLabel.Location = new System.Drawing.Point(24, 192);
+			this.MsgLabel.Name = "MsgLabel";
+			this.MsgLabel.Size = new System.Drawing.Size(184, 16);
+			this.MsgLabel.TabIndex = 9;
+			this.MsgLabel.Text = "";
+			// 
 			// PrintForm
 			// 
 			this.AutoScaleBaseSize = new System.Drawing.Size(5, 13);
 			this.BackColor = System.Drawing.Color.White;
             this.ClientSize = new System.Drawing.Size(292, 273);
+			this.Controls.Add(this.MsgLabel);
 			this.Controls.Add(this.FileNamelabel);
 			this.Controls.Add(this.FileNameTextBox);
 			this.Controls.Add(this.WriteToFileBox);
@@ -203,6 +216,12 @@ namespace KBWindowsApp
 					objectPrint.PrintDataSetToFile( ds, FileNameTextBox.Text );
 				else
 					objectPrint.printDataSet(ds);
+			}
+			else
+			{
+				// the form stays open and tells why nothing was written
+				MsgLabel.Text = "Invalid Path location";
+				return;
 			}
 
             //close print page

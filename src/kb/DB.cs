@@ -120,8 +120,8 @@ namespace kb
 		/// </param>
 		public int RunSproc(string strSproc)
 		{
-			// strSproc must hold the procedure name followed by a space and its values, for
-			// example "proc 5 abc".
+			// strSproc holds the procedure name, followed by a space and its values if it has any,
+			// for example "proc 5 abc".
 			SqlCommand m_dbComm = new SqlCommand(GetFirstParam(strSproc),m_dbConn);
 			m_dbComm.CommandType = CommandType.StoredProcedure;
 		
@@ -365,8 +365,10 @@ namespace kb
 			string strReturn=" ";
 			
 			
-			//find index of string 1st space
+			//find index of string 1st space; a name alone has none
 			int x=strSproc.IndexOf(" ",1);
+			if (x < 0)
+				x = strSproc.Length;
 
 			//save the sproc name to StrReturn variable
 			strReturn = strSproc.Substring(0,x);
@@ -425,13 +427,11 @@ namespace kb
 		
 			A.Clear();
 
-			//Grab the params and save them to the arraylist of sprocs
-			//handle up to 5 parameters, if n>=sprocs show the empty 
-			//string, this works and grabs 5 args most procs
-			for (i=0, recordcount=1 ; i<5 && i<recordcount ; i++) 
+			//Grab the params and save them to the arraylist of sprocs,
+			//one for each value after the name
+			for (i=0, recordcount=1 ; i<recordcount ; i++) 
 			{
-				// With at most 10 parts, the tenth part keeps any remaining spaces.
-				Temp = strSproc.Split(Delim,10);	
+				Temp = strSproc.Split(Delim);	
 				m_sproc = Temp[0];
 			
 					recordcount=Temp.Length;
@@ -507,7 +507,8 @@ namespace kb
             catch (Exception ex) 
 			{
 				string msg = ex.Message;
-
+				// the caller is told that the script failed
+				throw;
 			}
 		}
 		/// <summary>
@@ -526,7 +527,7 @@ namespace kb
 			//We have found we have to query a system table to get arguments of a sql object
 
 			//Compose the SQL Query
-			string query = "select sc.name, sc.xtype from syscolumns sc inner join sysobjects so on so.id=sc.id where so.name = @sprocname";
+			string query = "select sc.name, sc.xtype from syscolumns sc inner join sysobjects so on so.id=sc.id where so.name = @sprocname order by sc.colid";
 				
 			//Call the database and collects the results into the sql data reader object 'result'
 			SqlCommand cmd = new SqlCommand(query, m_dbConn);

@@ -41,7 +41,8 @@ namespace kb
         {
             ds = new DataSet("xmlds");
             CreateNewXmlFile(filename);
-            xmlName = filename;
+            // filename is the folder; the instance's file is infoBox.xml inside it
+            xmlName = filename + "\\infoBox.xml";
 
             dt = ds.Tables.Add("xmlDT");
             dt.Columns.Add("Issue", System.Type.GetType("System.String"));
@@ -543,11 +544,11 @@ namespace kb
                         ok = true;
                         if (boolValidDate == true)
                         {
-                            // Both ends are exclusive and compared as full date-times. A range
-                            // ending on a given day drops items saved later that day, because the
-                            // end parses to midnight at its start. Dates are parsed with the
-                            // current culture, the same way DateTime.Now.ToString() wrote them.
-                            if (Convert.ToDateTime(strDate) > Convert.ToDateTime(BeginDate) && Convert.ToDateTime(strDate) < Convert.ToDateTime(EndDate))
+                            // Both ends are exclusive and compared as full date-times; the end day
+                            // is taken whole, up to midnight of the day after it. Dates are parsed
+                            // with the current culture, the same way DateTime.Now.ToString() wrote
+                            // them.
+                            if (Convert.ToDateTime(strDate) > Convert.ToDateTime(BeginDate) && Convert.ToDateTime(strDate) < Convert.ToDateTime(EndDate).AddDays(1))
                                 ok = true;
                             else
                                 ok = false;
@@ -1458,7 +1459,7 @@ namespace kb
 				if (strSubSection != "")
 				{
 					strValues = 
-						"<subcategory name='" + strSubSection + 
+						"<subcategory name='" + EncodeSpecialCharacters(strSubSection) + 
 						"'><item id='" + Convert.ToString(itemid) + "'>" +
 						"<Question>" + strQuestion + "</Question>" +  
 						"<answer>" + strAnswer + "</answer>" + 
@@ -1613,8 +1614,8 @@ namespace kb
 
         /// <summary>
         /// Returns true only when both dates are given, both parse, and begin is not after end. Any
-        /// other input turns the date filter off rather than failing. Equal dates pass here, but
-        /// the strict comparisons in GetSearchDS then admit no item.
+        /// other input turns the date filter off rather than failing. Equal dates pass here, and
+        /// GetSearchDS then admits the items of that day.
         /// </summary>
         private bool ValidateDate(string BeginDate, string EndDate)
         {

@@ -104,6 +104,17 @@ namespace KnowledgeBase.Tests
 			Assert.Equal("SQL Server not found|SQL server name is not valid", StorageOptions("localhost,1", true));
 			Assert.Equal("|SQL server name is not valid", StorageOptions(Server, false));
 			Assert.Equal(Server, new Config().GetVariables()[1]);
+
+			// the server is found, then cannot be reached when OK creates the database
+			UseLocalFile();
+			OptionsForm options = Track(new OptionsForm(true, KbFile));
+			options.Owner = opener;
+			Field<RadioButton>(options, "DatabaseRadioButton").Checked = true;
+			typeof(OptionsForm).GetField("SQLServerName", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).SetValue(options, "localhost,1");
+			Click(options, "OkButton_Click");
+			Assert.NotEqual("", Field<Label>(options, "MsgLabel").Text);
+			Assert.False(options.IsDisposed);
+			Assert.Equal(KbFile, new Config().GetVariables()[1]);
 		}
 
 		[Fact]
@@ -132,6 +143,9 @@ namespace KnowledgeBase.Tests
 			Field<DateTimePicker>(search, "dateTimePicker1").Value = DateTime.Now.AddDays(-1);
 			Field<DateTimePicker>(search, "dateTimePicker2").Value = DateTime.Now.AddDays(1);
 			Field<TextBox>(search, "SearchTextBox").Text = "";
+			Call(search, "SearchCriteria");
+			Assert.Equal("3 articles found", Field<Label>(search, "EntryNumber").Text);
+			Field<DateTimePicker>(search, "dateTimePicker2").Value = DateTime.Now;
 			Call(search, "SearchCriteria");
 			Assert.Equal("3 articles found", Field<Label>(search, "EntryNumber").Text);
 			Field<DateTimePicker>(search, "dateTimePicker1").Value = DateTime.Now.AddDays(-7);
@@ -185,6 +199,7 @@ namespace KnowledgeBase.Tests
 
 			Assert.Equal(new string[] { "monitors" }, ToArray(Field<ListBox>(delete, "CategoryListBox").Items));
 			Assert.Equal(1, Items().Rows.Count);
+			Assert.Equal(new string[] { "monitors" }, ToArray(Field<ListBox>(Track(new DeleteCategoryForm()), "CategoryListBox").Items));
 		}
 
 		[Fact]
@@ -231,6 +246,7 @@ namespace KnowledgeBase.Tests
 			Directory.CreateDirectory(local);
 			SearchForm exchange = Track(new SearchForm(local + "\\infoBox.xml", false, 0, 461, 0, 624));
 			exchange.Show();
+			Assert.Equal(new string[] { " All...", "monitors", "printers" }, ToArray(Field<ComboBox>(exchange, "CategoryComboBox").Items));
 			Field<TextBox>(exchange, "SearchTextBox").Text = "jam";
 
 			Click(exchange, "SearchButton_Click");
@@ -247,6 +263,8 @@ namespace KnowledgeBase.Tests
 		{
 			DB db = new DB();
 			db.RunScript("use KB");
+			foreach (string procedure in new string[] { "add_article", "find_articles", "count_articles", "add_full_article" })
+				db.RunScript("if exists (select * from sysobjects where name = '" + procedure + "') drop procedure " + procedure);
 			db.RunScript("create procedure add_article @title nvarchar(500), @category nvarchar(300) as " +
 				"insert into kb_items (title, category, dateModified) values (@title, @category, GetDate())");
 			db.RunScript("create procedure find_articles @category nvarchar(300) as select title from kb_items where category = @category");
@@ -256,6 +274,16 @@ namespace KnowledgeBase.Tests
 			Assert.Equal(1, db.RunSproc("add_article Toner printers"));
 			Assert.Equal("Toner", db.BindSproc("find_articles printers").Rows[0]["title"]);
 			Assert.Equal("1", db.RunScalarQuery("select count(*) from kb_items"));
+			Assert.Throws<System.Data.SqlClient.SqlException>(() => db.RunScript("insert into kb_items (no_such_column) values (1)"));
+
+			db.RunScript("create procedure count_articles as select count(*) 'articles' from kb_items");
+			db.RunScript("create procedure add_full_article @title nvarchar(500), @response nvarchar(2048), @keywords nvarchar(300), " +
+				"@reference nvarchar(300), @category nvarchar(300) as insert into kb_items (title, response, keywords, reference, category, dateModified) " +
+				"values (@title, @response, @keywords, @reference, @category, GetDate())");
+			Assert.Equal(1, db.RunSproc("add_full_article Jam Open toner manual printers"));
+			Assert.Equal(new object[] { "Open", "toner", "manual", "printers" },
+				db.RunQuery("select response, keywords, reference, category from kb_items where title = 'Jam'").Rows[0].ItemArray);
+			Assert.Equal(2, Convert.ToInt32(db.BindSproc("count_articles").Rows[0]["articles"]));
 			Assert.Contains("KB", ToArray(db.GetDatabases(Server)));
 		}
 

@@ -31,7 +31,8 @@ namespace KnowledgeBase.Tests
 
 		// A form that is never disposed runs its Dispose from the finalizer, where the forms that
 		// show their owner again fail: every form of a test is disposed at its end, the newest
-		// first, together with the windows that the program opened.
+		// first, together with the windows that the program opened, and each after the forms
+		// that it owns.
 		public void Dispose()
 		{
 			for (int pass = 0; pass < 3; pass++)
@@ -42,14 +43,19 @@ namespace KnowledgeBase.Tests
 				open.Reverse();
 				forms.Clear();
 				foreach (Form form in open)
-				{
-					if (!form.IsDisposed)
-						form.Dispose();
-				}
+					DisposeWithOwnedForms(form);
 			}
 			Directory.SetCurrentDirectory(oldFolder);
 			try { Directory.Delete(Folder, true); }
 			catch (IOException) { }
+		}
+
+		private static void DisposeWithOwnedForms(Form form)
+		{
+			foreach (Form owned in form.OwnedForms)
+				DisposeWithOwnedForms(owned);
+			if (!form.IsDisposed)
+				form.Dispose();
 		}
 
 		// the knowledge-base file as the program names it, with a backslash before its name

@@ -179,6 +179,10 @@ namespace KnowledgeBase.Tests
 
 			DataSet found = new xmlInterface().GetSearchDS("jam", 0, "", "", "printers", "laser", KbFile);
 			Assert.Equal("Paper jam", found.Tables["xmlDT"].Rows[0]["Issue"]);
+
+			Assert.Equal("Article added", AddArticle("Scan is dark", "scanners", "Joe's <A4>"));
+			found = new xmlInterface().GetSearchDS("", 0, "", "", "scanners", "Joe's <A4>", KbFile);
+			Assert.Equal("Scan is dark", found.Tables["xmlDT"].Rows[0]["Issue"]);
 		}
 
 		[Fact]
@@ -245,12 +249,24 @@ namespace KnowledgeBase.Tests
 
 			PrintToFile(search, summary, false);
 			PrintToFile(search, details, true);
-			PrintToFile(search, Folder + "\\missing\\summary.txt", false);
+			PrintForm refused = PrintToFile(search, Folder + "\\missing\\summary.txt", false);
 
 			Assert.Contains("Issue: Change where data is stored", File.ReadAllText(Path.Combine(Folder, "summary.txt")));
 			Assert.Contains("Response: From the main window, click Tools / Storage Options.  If using file storage",
 				File.ReadAllText(Path.Combine(Folder, "details.txt")));
 			Assert.False(Directory.Exists(Path.Combine(Folder, "missing")));
+			Assert.Equal("Invalid Path location", Field<Label>(refused, "MsgLabel").Text);
+			Assert.False(refused.IsDisposed);
+			Assert.Equal(2, new xmlInterface(Folder).ConvertDataSets(Field<DataSet>(search, "ds")).Tables["xmlDT"].Rows.Count);
+		}
+
+		[Fact]
+		public void SearchOpenedWithoutArgumentsTakesTheStoredSettings()
+		{
+			SearchForm search = Track(new SearchForm());
+
+			Assert.True(Field<bool>(search, "LocalSave"));
+			Assert.Equal(KbFile, Field<string>(search, "configFileName"));
 		}
 
 		[Fact]
@@ -269,13 +285,14 @@ namespace KnowledgeBase.Tests
 			Assert.Equal(6, xmlin.GetItemAmount(KbFile));
 		}
 
-		private void PrintToFile(SearchForm search, string fileName, bool details)
+		private PrintForm PrintToFile(SearchForm search, string fileName, bool details)
 		{
 			PrintForm print = Track(new PrintForm(Field<DataSet>(search, "ds")));
 			Field<RadioButton>(print, "DetailsRadioButton").Checked = details;
 			Field<CheckBox>(print, "WriteToFileBox").Checked = true;
 			Field<TextBox>(print, "FileNameTextBox").Text = fileName;
 			Click(print, "PrintButton_Click");
+			return print;
 		}
 	}
 }

@@ -39,11 +39,13 @@ namespace KnowledgeBase.Tests
 		public void SearchKeepsArticlesInsideTheDateRange()
 		{
 			string yesterday = DateTime.Now.AddDays(-1).ToString("MM/dd/yyyy");
+			string today = DateTime.Now.ToString("MM/dd/yyyy");
 			string tomorrow = DateTime.Now.AddDays(1).ToString("MM/dd/yyyy");
 			string lastWeek = DateTime.Now.AddDays(-7).ToString("MM/dd/yyyy");
 
 			Assert.Equal(6, Count("", yesterday, tomorrow, "", ""));
 			Assert.Equal(0, Count("", lastWeek, yesterday, "", ""));
+			Assert.Equal(6, Count("", lastWeek, today, "", ""));
 		}
 
 		[Fact]
@@ -67,6 +69,17 @@ namespace KnowledgeBase.Tests
 
 			Assert.Equal(false, settings[0]);
 			Assert.Equal("localhost", settings[1]);
+		}
+
+		[Fact]
+		public void RegistrySettingsKeepTheStorageChoiceWhenNoServerIsStored()
+		{
+			SaveFormatx registry = new SaveFormatx();
+			registry.SetFormatLocally(false);
+			Microsoft.Win32.Registry.CurrentUser.OpenSubKey("SOFTWARE\\MITENIX\\KnowledgeBase", true).DeleteValue("SQLSERVER", false);
+
+			Assert.Equal("false", registry.GetSqlServerName());
+			Assert.False(registry.SaveFormatLocally());
 		}
 
 		[Fact]
